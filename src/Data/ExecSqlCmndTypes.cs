@@ -1,12 +1,7 @@
 using System.Data.SqlClient;
 
 using DRAROTEC.Data;
-using DRAROTEC.Logging;
 using DRAROTEC.Common;
-using DRAROTEC.Cryptography.GOST;
-
-using DRAROTEC.SMS.JsonResponseClasses;
-
 
 namespace DRAROTEC.SMS.Data
 {

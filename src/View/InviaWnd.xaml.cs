@@ -404,6 +404,12 @@ namespace DRAROTEC.SMS.View
                     (XCEED_DG_DESTINATARI.SelectedItems.Count > 0);
         }
 
+        private void XCEED_DG_DESTINATARI_ItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            // When the rows reload, the destination and the counts follow as on a selection change.
+            XCEED_DG_DESTINATARI_SelectionChanged(sender, null);
+        }
+
         private void BTN_SEL_ALL_Click(object sender, RoutedEventArgs e)
         {
             // Rows are selected one by one after clearing, skipping null items.
