@@ -148,6 +148,7 @@ namespace DRAROTEC.SMS.Data
 
                     IsCellDestModified = ((msg_dest_cell != String.Empty) && (msg_dest_cell != Resources.APPSTR_CELL_DEST_INIT_VALUE));
 
+                    OnPropertyChanged("CellulareDestinatario");
                     OnPropertyChanged("IsCellDestImpostato");
                 }
             }

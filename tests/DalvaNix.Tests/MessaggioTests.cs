@@ -46,7 +46,7 @@ namespace DalvaNix.Tests
             messaggio.CellulareDestinatario = "+393331234567";
             Assert.True(messaggio.IsCellDestModified);
             Assert.True(messaggio.IsCellDestImpostato);
-            Assert.Equal(new[] { "IsCellDestImpostato" }, changed);
+            Assert.Equal(new[] { "CellulareDestinatario", "IsCellDestImpostato" }, changed);
 
             foreach (string strCell in new[] { "+39", "" })
             {
