@@ -30,7 +30,7 @@ namespace DRAROTEC.Windows.Controls.ExtendedControls
     /// <summary>
     /// Takes digits, and a '+' only at the start.
     /// </summary>
-    public class NumericTextBox : TextBox
+    public class NumericTextBox : LettersNumbersTextBox
     {
         protected override void OnPreviewTextInput(TextCompositionEventArgs e)
         {
@@ -38,13 +38,6 @@ namespace DRAROTEC.Windows.Controls.ExtendedControls
             if (!strResult.Select((c, i) => char.IsDigit(c) || (c == '+' && i == 0)).All(bOk => bOk))
                 e.Handled = true;
             base.OnPreviewTextInput(e);
-        }
-
-        protected override void OnPreviewKeyDown(KeyEventArgs e)
-        {
-            if (e.Key == Key.Space)
-                e.Handled = true;
-            base.OnPreviewKeyDown(e);
         }
     }
 }
