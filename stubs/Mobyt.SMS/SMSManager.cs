@@ -94,12 +94,13 @@ namespace Mobyt.SMS
 
             double creditUsed = (smsNeeded == 0) ? 0 : Math.Round(credit * smsNeeded / smsLeft, 4);
             string strLine = strText.Replace("\r\n", "\n").Replace("\n", @"\n");
-            File.AppendAllLines(Path.Combine(Path.GetDirectoryName(AccountFileName()), "outbox.txt"),
+            string strAccountFile = AccountFileName();
+            File.AppendAllLines(Path.Combine(Path.GetDirectoryName(strAccountFile), "outbox.txt"),
                 recipients.Select(recipient => string.Join(";", m_strFrom, recipient, strOperation, strLine)));
 
             account[2] = (credit - creditUsed).ToString(CultureInfo.InvariantCulture);
             account[3] = (smsLeft - smsNeeded).ToString(CultureInfo.InvariantCulture);
-            File.WriteAllLines(AccountFileName(), accounts.Select(fields => string.Join(";", fields)));
+            File.WriteAllLines(strAccountFile, accounts.Select(fields => string.Join(";", fields)));
             return creditUsed.ToString(CultureInfo.CurrentCulture);
         }
 
