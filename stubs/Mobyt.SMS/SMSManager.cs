@@ -56,7 +56,7 @@ namespace Mobyt.SMS
         public double GetCredit(string strType)
         {
             int index;
-            string[] account = ReadAccounts(out index)[index];
+            string[] account = ReadAccounts(AccountFileName(), out index)[index];
             switch (strType)
             {
                 case "credit":
@@ -84,7 +84,8 @@ namespace Mobyt.SMS
                 throw new ArgumentException("Operazione non valida per un testo di " + strText.Length + " caratteri: " + strOperation);
 
             int index;
-            List<string[]> accounts = ReadAccounts(out index);
+            string strAccountFile = AccountFileName();
+            List<string[]> accounts = ReadAccounts(strAccountFile, out index);
             string[] account = accounts[index];
             double credit = double.Parse(account[2], CultureInfo.InvariantCulture);
             double smsLeft = double.Parse(account[3], CultureInfo.InvariantCulture);
@@ -94,7 +95,6 @@ namespace Mobyt.SMS
 
             double creditUsed = (smsNeeded == 0) ? 0 : Math.Round(credit * smsNeeded / smsLeft, 4);
             string strLine = strText.Replace("\r\n", "\n").Replace("\n", @"\n");
-            string strAccountFile = AccountFileName();
             File.AppendAllLines(Path.Combine(Path.GetDirectoryName(strAccountFile), "outbox.txt"),
                 recipients.Select(recipient => string.Join(";", m_strFrom, recipient, strOperation, strLine)));
 
@@ -116,9 +116,9 @@ namespace Mobyt.SMS
         /// The accounts of the file, with index at this login's; throws when the file, the user or
         /// the password doesn't match.
         /// </summary>
-        private List<string[]> ReadAccounts(out int index)
+        private List<string[]> ReadAccounts(string strAccountFile, out int index)
         {
-            List<string[]> accounts = File.ReadAllLines(AccountFileName())
+            List<string[]> accounts = File.ReadAllLines(strAccountFile)
                 .Where(line => line.Trim().Length > 0)
                 .Select(line => line.Split(';'))
                 .ToList();
