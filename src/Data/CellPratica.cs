@@ -23,7 +23,7 @@ namespace DRAROTEC.SMS.Data
         /// </summary>
         public CellPratica()
         {
-            Uri uriICON = new Uri(@"pack://application:,,/Resources/IMAGES/CELLULARE.Png");
+            Uri uriICON = new Uri(@"pack://application:,,,/Resources/IMAGES/CELLULARE.Png");
             ItemImageSource = BitmapFrame.Create(uriICON);
         }
         /// <summary>

@@ -26,7 +26,7 @@ namespace DRAROTEC.SMS.Data
             qry_nome = string.Empty;
             // The icon is loaded from an application resource at construction, so every instance
             // carries it before any data is read.
-            Uri uriICON = new Uri(@"pack://application:,,/Resources/IMAGES/TESTO_PREDEF.Png");
+            Uri uriICON = new Uri(@"pack://application:,,,/Resources/IMAGES/TESTO_PREDEF.Png");
             ItemImageSource = BitmapFrame.Create(uriICON);
         }
         /// <summary>

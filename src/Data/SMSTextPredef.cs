@@ -23,7 +23,7 @@ namespace DRAROTEC.SMS.Data
             smstxt_nome = string.Empty;
             smstxt_testo = string.Empty;
 
-            Uri ImageSourceUri = new Uri("pack://application:,,/Resources/IMAGES/TESTO_PREDEF.Png", UriKind.Absolute);
+            Uri ImageSourceUri = new Uri("pack://application:,,,/Resources/IMAGES/TESTO_PREDEF.Png", UriKind.Absolute);
             ItemImageSource = System.Windows.Media.Imaging.BitmapFrame.Create(ImageSourceUri);
         }
 
