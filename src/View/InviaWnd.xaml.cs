@@ -265,9 +265,9 @@ namespace DRAROTEC.SMS.View
                 arrCellDest = new string[1] { App.ThisApp.HandleData.Messaggio.CellulareDestinatario };
             }
 
+            // A failed send keeps the window and its text open, and archives nothing.
             if (!App.ThisApp.DoInvioSMS(arrCellDest))
             {
-                DialogResult = true;
                 return;
             }
 
