@@ -387,8 +387,12 @@ namespace DRAROTEC.SMS.Data
                 // per sicurezza
                 String strPwdToSave = CryptoUtility.XorEncDec(m_strPassword, CRYPTO_KEY);
 
-                info.AddValue("UserName", UserName);
-                info.AddValue("Password", strPwdToSave);
+                // Utente e password solo se l'utente ha scelto di ricordarli
+                if (RicordaLoginData)
+                {
+                    info.AddValue("UserName", UserName);
+                    info.AddValue("Password", strPwdToSave);
+                }
 
                 String strMittToSave = m_strMittenteOrig;
 

@@ -55,6 +55,7 @@ namespace DalvaNix.Tests
             Assert.Equal("", loaded.Password);
             Assert.Equal("Studio", loaded.Mittente);
             Assert.False(loaded.IsMittenteModified);
+            Assert.DoesNotContain("Password", File.ReadAllText(m_strFile, Encoding.UTF8));
         }
 
         [Fact]
