@@ -132,7 +132,8 @@ namespace DRAROTEC.SMS.Data
         {
             String strRet = String.Empty;
 
-            if (IsModified)
+            // Un testo cancellato va eliminato anche se era stato modificato
+            if (IsModified && !IsDeleted)
                 strRet = GetUpdateRowCmd();
             else if (IsNew)
                 strRet = GetInsertRowCmd();
