@@ -598,7 +598,14 @@ namespace DRAROTEC.SMS
                             m_listCmdLnAvailArgs.Remove(eCurrKey);
                             // A sender that is neither a valid number nor a valid description ends
                             // up empty. It is then recorded as the original value.
-                            HandleData.Login.Mittente = sArgValue.Replace(" ", "");
+                            // The setter keeps a value it refuses, so the checks below cut or empty it.
+                            try
+                            {
+                                HandleData.Login.Mittente = sArgValue.Replace(" ", "");
+                            }
+                            catch (ApplicationException)
+                            {
+                            }
                             if (HandleData.Login.IsMittenteCell && !HandleData.Login.IsMittenteCellLenghtValida)
                                 HandleData.Login.Mittente = sArgValue.Remove(HandleData.Login.MaxMittCellChars);
                             else if (HandleData.Login.IsMittenteDescr && !HandleData.Login.IsMittenteDescrLenghtValida)

@@ -79,7 +79,7 @@ namespace DRAROTEC.SMS.Data
                     {
                         throw new ApplicationException(Resources.APPSTR_TIP_SIZE_MITT.Replace(Resources.APPSTR_PLACEHOLDER_PARAM1, MaxMittDescrChars.ToString()));
                     }
-                    else if (!IsMittenteDescr && !IsMittenteCell && !IsMittenteDescrLenghtValida)
+                    else if (!IsMittenteDescr && (!IsMittenteCell || !IsMittenteCellLenghtValida))
                     {
                         throw new ApplicationException(Resources.APPSTR_TIP_INVALID_STRING_MITT);
                     }

@@ -84,8 +84,9 @@ namespace DalvaNix.Tests
         public void SenderIsSetOnlyWithinItsRules(string strMittente, bool bImpostato)
         {
             Login login = new Login();
-            login.Mittente = strMittente;
+            Exception ex = Record.Exception(() => login.Mittente = strMittente);
 
+            Assert.Equal(!bImpostato, ex is ApplicationException);
             Assert.Equal(bImpostato, login.IsMittenteImpostato);
         }
 
