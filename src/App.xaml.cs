@@ -607,9 +607,9 @@ namespace DRAROTEC.SMS
                             {
                             }
                             if (HandleData.Login.IsMittenteCell && !HandleData.Login.IsMittenteCellLenghtValida)
-                                HandleData.Login.Mittente = sArgValue.Remove(HandleData.Login.MaxMittCellChars);
+                                HandleData.Login.Mittente = HandleData.Login.Mittente.Remove(HandleData.Login.MaxMittCellChars);
                             else if (HandleData.Login.IsMittenteDescr && !HandleData.Login.IsMittenteDescrLenghtValida)
-                                HandleData.Login.Mittente = sArgValue.Remove(HandleData.Login.MaxMittDescrChars);
+                                HandleData.Login.Mittente = HandleData.Login.Mittente.Remove(HandleData.Login.MaxMittDescrChars);
 
                             if (!HandleData.Login.IsMittenteCell && !HandleData.Login.IsMittenteDescr)
                                 HandleData.Login.Mittente = string.Empty;
