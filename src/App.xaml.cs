@@ -187,7 +187,7 @@ namespace DRAROTEC.SMS
             get { return !m_bIsUICollegamentoDrarotecOn; }
             set
             {
-                m_bIsUICollegamentoDrarotecOn = value;
+                m_bIsUICollegamentoDrarotecOn = !value;
                 OnPropertyChanged("IsUICollegamentoDrarotecOn");
                 OnPropertyChanged("NotIsUICollegamentoDrarotecOn");
             }
