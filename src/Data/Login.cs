@@ -196,7 +196,7 @@ namespace DRAROTEC.SMS.Data
                     m_strUserName = (String)info.GetValue("UserName", typeof(String));
                     m_strPassword = (String)info.GetValue("Password", typeof(String));
 
-                    Password = CryptoUtility.XorEncDec(m_strPassword, CRYPTO_KEY);
+                    m_strPassword = CryptoUtility.XorEncDec(m_strPassword, CRYPTO_KEY);
                 }
 
                 m_strMittente = (String)info.GetValue("Mittente", typeof(String));
