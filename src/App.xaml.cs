@@ -381,11 +381,11 @@ namespace DRAROTEC.SMS
                             }
                         }
 
-                        // IsInvioAMultipliDestUIMode is already true in promemoria mode, so the
-                        // window opens there whatever the row count. Only silent mode never opens
-                        // it.
-                        if (IsInvioASingoloDestUIMode || IsInvioAMultipliDestUIMode || 
-                            (IsInvioPianificatoPromemoriaUIMode && m_HandleData.QueryResult.Rows.Count > 0))
+                        // IsInvioAMultipliDestUIMode is also true in promemoria mode, so the list
+                        // mode is read from m_UIMode: promemoria opens the window only on a list
+                        // with rows. Only silent mode never opens it.
+                        if (IsInvioASingoloDestUIMode || m_UIMode == UIMode.Multidest || 
+                            (IsInvioPianificatoPromemoriaUIMode && m_HandleData.QueryResult != null && m_HandleData.QueryResult.Rows.Count > 0))
                         {
                             InviaWnd uiWindInvia = new InviaWnd();
                             if (WorkWithOltre3D)
