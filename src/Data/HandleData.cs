@@ -265,9 +265,13 @@ namespace DRAROTEC.SMS.Data
 			}
 			catch (InvalidOperationException ex1)
 			{
+				sbResMsg.AppendLine(Properties.Resources.USRMSGTXT_NO_LOAD_LISTA_DEST)
+					.Append(ex1.Message);
 			}
 			catch (SqlException ex2)
 			{
+				sbResMsg.AppendLine(Properties.Resources.USRMSGTXT_NO_LOAD_LISTA_DEST)
+					.Append(ex2.Message);
 			}
 
 			return bResult;
