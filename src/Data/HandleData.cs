@@ -238,29 +238,31 @@ namespace DRAROTEC.SMS.Data
 
 			try
 			{
-				SqlDataReader reader = SqlCmnd.ExecuteReader();
-				while (reader.Read())
+				using (SqlDataReader reader = SqlCmnd.ExecuteReader())
 				{
-					CellPratica cellpratica = new CellPratica();
-					// A row that fails to load stops the read; rows already added are kept and the
-					// method still returns true.
-					if (!cellpratica.GetData(reader, sbResMsg))
+					while (reader.Read())
 					{
-						break;
-					}
-
-					// ASSUNZIONE: colonna singola del reader!!
-					string[] cells = cellpratica.Numero.Split(' ');
-					foreach (string number in cells)
-					{
-						CellPratica cp = new CellPratica { Numero = number, Nome = cellpratica.Nome };
-						if (cp.Numero.Length > 0)
+						CellPratica cellpratica = new CellPratica();
+						// A row that fails to load stops the read; rows already added are kept and the
+						// method still returns true.
+						if (!cellpratica.GetData(reader, sbResMsg))
 						{
-							m_CellulariPratica.Add(cp);
+							break;
+						}
+
+						// ASSUNZIONE: colonna singola del reader!!
+						string[] cells = cellpratica.Numero.Split(' ');
+						foreach (string number in cells)
+						{
+							CellPratica cp = new CellPratica { Numero = number, Nome = cellpratica.Nome };
+							if (cp.Numero.Length > 0)
+							{
+								m_CellulariPratica.Add(cp);
+							}
 						}
 					}
+					reader.Close();
 				}
-				reader.Close();
 				bResult = true;
 			}
 			catch (InvalidOperationException ex1)
@@ -299,18 +301,20 @@ namespace DRAROTEC.SMS.Data
 
 			try
 			{
-				DbDataReader reader = m_DbHandler.ReadSingleResultsetData(m_DbHandler.GetOltreDbConn(), sbSql.ToString());
-				while (reader.Read())
+				using (DbDataReader reader = m_DbHandler.ReadSingleResultsetData(m_DbHandler.GetOltreDbConn(), sbSql.ToString()))
 				{
-					SMSTextPredef smstextpredef = new SMSTextPredef();
-					if (!smstextpredef.GetData(reader, sbResMsg))
+					while (reader.Read())
 					{
-						break;
-					}
+						SMSTextPredef smstextpredef = new SMSTextPredef();
+						if (!smstextpredef.GetData(reader, sbResMsg))
+						{
+							break;
+						}
 
-					m_SMSTextsPredef.Add(smstextpredef);
+						m_SMSTextsPredef.Add(smstextpredef);
+					}
+					reader.Close();
 				}
-				reader.Close();
 				bResult = true;
 			}
 			catch (InvalidOperationException ex1)
@@ -360,18 +364,20 @@ namespace DRAROTEC.SMS.Data
 
 			try
 			{
-				DbDataReader reader = m_DbHandler.ReadSingleResultsetData(m_DbHandler.GetOltreDbConn(), sbSql.ToString());
-				while (reader.Read())
+				using (DbDataReader reader = m_DbHandler.ReadSingleResultsetData(m_DbHandler.GetOltreDbConn(), sbSql.ToString()))
 				{
-					Query query = new Query();
-					if (!query.GetData(reader, sbResMsg))
+					while (reader.Read())
 					{
-						break;
-					}
+						Query query = new Query();
+						if (!query.GetData(reader, sbResMsg))
+						{
+							break;
+						}
 
-					m_Queries.Add(query);
+						m_Queries.Add(query);
+					}
+					reader.Close();
 				}
-				reader.Close();
 				bResult = true;
 			}
 			catch (InvalidOperationException ex1)
