@@ -339,6 +339,8 @@ namespace DRAROTEC.SMS.Data
 			bool bResult = SMSTextPredefSelected != null;
 			if (bResult)
 			{
+				// As on a choice in the window: a text longer than one SMS goes as a multiple one
+				this.AllegatoSMS.IsMultiText = SMSTextPredefSelected.Testo.Length > this.AllegatoSMS.GetSingleSMSMaxChars();
 				this.AllegatoSMS.DescrizioneAllegato = SMSTextPredefSelected.Testo;
 			}
 			return bResult;
