@@ -509,6 +509,7 @@ namespace DRAROTEC.SMS.Data
 			// Login must be set before calling; the sender name is copied into the message before
 			// its insert command is built.
 			this.Messaggio.NomeMittente = this.Login.Mittente;
+			this.Messaggio.DataInvio = DateTime.Now;
 
 			try
 			{
