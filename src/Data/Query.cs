@@ -22,7 +22,7 @@ namespace DRAROTEC.SMS.Data
         /// </summary>
         public Query()
         {
-            qry_id = (short)0;
+            qry_id = 0;
             qry_nome = string.Empty;
             // The icon is loaded from an application resource at construction, so every instance
             // carries it before any data is read.
@@ -98,12 +98,12 @@ namespace DRAROTEC.SMS.Data
                 {
                     // GetInt16 needs a 16-bit integer column; another column type raises
                     // InvalidCastException.
-                    qry_id = (short)DATAREADER.GetInt16(j);
+                    qry_id = DATAREADER.GetInt16(j);
                 }
                 // Nome
                 if (DATAREADER.IsValidColumn("qry_nome", out j))
                 {
-                    qry_nome = (string)DATAREADER.GetString(j);
+                    qry_nome = DATAREADER.GetString(j);
                 }
                 // Reached only when both reads succeed; columns not reported valid keep the
                 // constructor defaults of 0 and empty.
