@@ -625,11 +625,11 @@ namespace DRAROTEC.SMS.Data
 								}
 							}
 						}
-						catch (InvalidCastException ex1)
+						catch (InvalidCastException)
 						{
 							// non fa nulla! basta l'assenza del risultato per scartare la riga
 						}
-						catch (IndexOutOfRangeException ex2)
+						catch (IndexOutOfRangeException)
 						{
 							// IndexOutOfRangeException - il campo nLocalColIndex e' fuori limite:
 							// prevediamo il caso di un rowset vuoto
