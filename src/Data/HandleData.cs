@@ -712,12 +712,12 @@ namespace DRAROTEC.SMS.Data
 			HashSet<string> setValues = new HashSet<string>();
 			// Every item must be a DataRowView, or the cast in the loop throws
 			// InvalidCastException.
-			foreach (System.Data.DataRowView run in Items)
+			foreach (System.Data.DataRowView item in Items)
 			{
-				int nLocalColIndex = run.Row.Table.Columns.IndexOf(Properties.Resources.APPSTR_CELLULARE_COL_NAME);
-				if (nLocalColIndex >= 0 && run.Row.ItemArray.Length > nLocalColIndex)
+				int nLocalColIndex = item.Row.Table.Columns.IndexOf(Properties.Resources.APPSTR_CELLULARE_COL_NAME);
+				if (nLocalColIndex >= 0 && item.Row.ItemArray.Length > nLocalColIndex)
 				{
-					setValues.Add(run.Row.ItemArray[nLocalColIndex].ToString());
+					setValues.Add(item.Row.ItemArray[nLocalColIndex].ToString());
 				}
 			}
 			return setValues.ToArray();
