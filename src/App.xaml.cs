@@ -697,11 +697,11 @@ namespace DRAROTEC.SMS
                         if (sArgValue.Length > 0)
                         {
                             m_listCmdLnAvailArgs.Remove(eCurrKey);
-                            Int16 sTypDest = 0;
+                            Int16 sQueryID = 0;
                             // The same Int16 rule applies. An unparsable id leaves QueryID
                             // unchanged, but Queryid still counts as given.
-                            if (Int16.TryParse(sArgValue, out sTypDest))
-                                HandleData.QueryID = sTypDest;
+                            if (Int16.TryParse(sArgValue, out sQueryID))
+                                HandleData.QueryID = sQueryID;
                         }
                         break;
                 }
