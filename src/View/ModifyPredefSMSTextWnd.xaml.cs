@@ -88,15 +88,15 @@ namespace DRAROTEC.SMS.View {
             }
 
             if (this.HasDeleted || this.HasModified) {
-                StringBuilder Builder = new StringBuilder();
+                StringBuilder sbErr = new StringBuilder();
                 Boolean Ok = true;
-                foreach (SMSTextPredef Data in App.ThisApp.HandleData.SMSTextsPredef) {
-                    if ((Data != null)) {
-                        if (Data.IsModified || Data.IsDeleted) {
-                            Data.IsNew = false;
+                foreach (SMSTextPredef testoPredef in App.ThisApp.HandleData.SMSTextsPredef) {
+                    if ((testoPredef != null)) {
+                        if (testoPredef.IsModified || testoPredef.IsDeleted) {
+                            testoPredef.IsNew = false;
                             // Saving stops at the first failure. Entries before it are already
                             // saved and later ones are not.
-                            if (!App.ThisApp.HandleData.SaveTextPredef(Data, Builder)) {
+                            if (!App.ThisApp.HandleData.SaveTextPredef(testoPredef, sbErr)) {
                                 Ok = false;
                                 break;
                             }
@@ -105,18 +105,18 @@ namespace DRAROTEC.SMS.View {
                 } // foreach
 
                 if (Ok) {
-                    Builder.Append(DalvaNix.Properties.Resources.USRMSGTXT_MEM_OK);
+                    sbErr.Append(DalvaNix.Properties.Resources.USRMSGTXT_MEM_OK);
                 } else {
                     // A generic failure message is used only when SaveTextPredef wrote no text of
                     // its own.
-                    if (Builder.Length == 0) {
-                        Builder.Append(DalvaNix.Properties.Resources.USRMSGTXT_MEM_FAILED);
+                    if (sbErr.Length == 0) {
+                        sbErr.Append(DalvaNix.Properties.Resources.USRMSGTXT_MEM_FAILED);
                     }
                 }
 
-                if (Builder.Length > 0) {
+                if (sbErr.Length > 0) {
                     // The message box uses the warning icon on success as well.
-                    System.Windows.MessageBox.Show(Builder.ToString(), App.ThisApp.AssemblyProduct,
+                    System.Windows.MessageBox.Show(sbErr.ToString(), App.ThisApp.AssemblyProduct,
                       MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
@@ -135,9 +135,9 @@ namespace DRAROTEC.SMS.View {
             object sender, DataGridItemEventArgs e) {
             
             // The cast throws if the item is not an SMSTextPredef. Only a null item is skipped.
-            SMSTextPredef Data = (SMSTextPredef)e.Item;
-            if ((Data != null)) {
-                Data.IsModified = true;
+            SMSTextPredef testoPredef = (SMSTextPredef)e.Item;
+            if ((testoPredef != null)) {
+                testoPredef.IsModified = true;
                 HasModified = true;
                 // The selection change is queued on the dispatcher, so it runs after this handler
                 // returns rather than during the commit.
@@ -175,9 +175,9 @@ namespace DRAROTEC.SMS.View {
 
             // Every selected item is flagged, so one confirmation covers a multi-row delete.
             if (!e.Cancel) {
-                foreach (SMSTextPredef SMS in this.XCEED_DG_SMSTEXTS.SelectedItems) {
-                    if (SMS != null) {
-                        SMS.IsDeleted = true;
+                foreach (SMSTextPredef testoPredef in this.XCEED_DG_SMSTEXTS.SelectedItems) {
+                    if (testoPredef != null) {
+                        testoPredef.IsDeleted = true;
                         HasDeleted = true;
                     }
                 }
