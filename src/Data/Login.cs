@@ -98,15 +98,12 @@ namespace DRAROTEC.SMS.Data
         {
             get
             {
-                Match reMatcher;
-
                 // Regola:
                 // 1) puo' contenere solo lettere e/o numeri; la lunghezza massima
                 //    (MAX_MITT_DESCR_CHARS) e' verificata a parte.
-                Regex sbMittRegExpr = new Regex("^([" + @"\p{L}\p{N}" + "]*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-                reMatcher = sbMittRegExpr.Match(Mittente);
+                Regex reMittDescr = new Regex("^([" + @"\p{L}\p{N}" + "]*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
-                return reMatcher.Success;
+                return reMittDescr.Match(Mittente).Success;
             }
         }
 
@@ -119,15 +116,12 @@ namespace DRAROTEC.SMS.Data
         {
             get
             {
-                Match reMatcher;
-
                 // Regola:
                 // 1) deve cominciare con + seguito solo da numeri; la lunghezza
                 //    massima (MAX_MITT_CELL_CHARS) e' verificata a parte.
-                Regex sbNumMittMobileRegExpr = new Regex(@"^([+][\p{N}]*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-                reMatcher = sbNumMittMobileRegExpr.Match(Mittente);
+                Regex reMittCell = new Regex(@"^([+][\p{N}]*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
-                return reMatcher.Success;
+                return reMittCell.Match(Mittente).Success;
             }
         }
 
